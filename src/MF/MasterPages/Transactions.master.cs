@@ -317,13 +317,10 @@ public partial class MF_MasterPages_Transactions : FT.BaseMaster
         return blrValid;
     }
 
-    /// <summary>
-    /// This always returns 0.
-    /// </summary>
     public double GetRedeemUnits()
     {
         double dblRedeemUnits = 0;
-
+        double.TryParse(this.lblCurrentUnitHolding.Text, out dblRedeemUnits);
         return dblRedeemUnits;
     }
 
