@@ -1,5 +1,5 @@
 #!/bin/bash
-# ./run.sh start | stop | test: test resets the database, starts the site, runs the tests and stops the site.
+# ./run.sh start, stop, or test: reset the database, start the site, run the tests, stop.
 set -e
 cd "$(dirname "$0")"
 sql() { su postgres -c "psql -qAt -c \"$1\""; }
@@ -23,6 +23,7 @@ start() {
 stop() {
     nginx -p "$PWD/" -c nginx.conf -s stop || true
     kill "$(cat /tmp/ft-fastcgi.pid)" || true
+    service postgresql stop
 }
 
 case "$1" in

@@ -8,17 +8,17 @@ namespace FT.GenericBL
 {
     public class GenericResponse
     {
-        public bool Success { get; set; }
-        public string Message { get; set; }
+        public bool Success;
+        public string Message;
     }
 
     public class LoggedinUser
     {
-        public string UserId { get; set; }
-        public string GroupId { get; set; }
-        public string UserUniqueId { get; set; }
-        public bool OdinUser { get; set; }
-        public bool IsAdmin { get; set; }
+        public string UserId;
+        public string GroupId;
+        public string UserUniqueId;
+        public bool OdinUser;
+        public bool IsAdmin;
     }
 
     public static class ConfigManager

@@ -12,22 +12,22 @@ namespace FT.MutualFundBL
 
     public class TransactionDetails
     {
-        public string TransactionSeqNo { get; set; }
-        public int SchemeCode { get; set; }
-        public string TransactionType { get; set; }
-        public double Amount { get; set; }
-        public double Units { get; set; }
-        public string FolioNo { get; set; } = string.Empty;
-        public string AllocationMode { get; set; }
-        public string OEUIMode { get; set; }
-        public string UserId { get; set; }
-        public string GroupId { get; set; }
-        public string AdminWAUserId { get; set; }
-        public int ExchangeCode { get; set; }
-        public double Price { get; set; }
-        public string ClientIPAddress { get; set; }
-        public string ServerIPAddress { get; set; }
-        public string LoginThruOdin { get; set; }
+        public string TransactionSeqNo;
+        public int SchemeCode;
+        public string TransactionType;
+        public double Amount;
+        public double Units;
+        public string FolioNo = string.Empty;
+        public string AllocationMode;
+        public string OEUIMode;
+        public string UserId;
+        public string GroupId;
+        public string AdminWAUserId;
+        public int ExchangeCode;
+        public double Price;
+        public string ClientIPAddress;
+        public string ServerIPAddress;
+        public string LoginThruOdin;
     }
 
     public static class FolioDetails
@@ -55,7 +55,7 @@ namespace FT.MutualFundBL
     public static class MFManager
     {
         private const string strClient = "SELECT sUserId, sGroupId, sUserUniqueId FROM Users WHERE sUserId = @p0 AND sGroupId = @p1;";
-        private const string strFolio = "SELECT * FROM Folios NATURAL JOIN Schemes WHERE sUserId = @p0 AND nSchemeCode = @p2;";
+        private const string strFolio = "SELECT *, sFolioNo AS sClientAccountNo, sAllocationMode AS sTransactionMode FROM Folios NATURAL JOIN Schemes WHERE sUserId = @p0 AND nSchemeCode = @p2;";
         private const string strColumns = "sUserId, sGroupId, sAdminWAUserId, nSchemeCode, sTransactionType, nAmount, nUnits, nExchangeCode, nPrice, sAllocationMode, sFolioNo, sClientIPAddress, sServerIPAddress, sStatus, sLoginThruOdin";
         private const string strValues = "@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14";
 
@@ -85,8 +85,7 @@ namespace FT.MutualFundBL
 
         public static DataSet GetUserSchemeDetails(string strUserId, string strGroupId, int nSchemeCode)
         {
-            return DBManager.GetDataSet("SELECT * FROM Schemes WHERE nSchemeCode = @p2;" + strClient + "SELECT sFolioNo AS sClientAccountNo, sAllocationMode AS sTransactionMode FROM Folios NATURAL JOIN Schemes WHERE sUserId = @p0 AND nSchemeCode = @p2;" + strFolio
-                + "SELECT * FROM Holdings WHERE sUserId = @p0 AND nSchemeCode = @p2;SELECT * FROM Orders WHERE sUserId = @p0 AND nSchemeCode = @p2;SELECT sMandateFolioNo FROM AMCs NATURAL JOIN Schemes WHERE nSchemeCode = @p2", strUserId, strGroupId, nSchemeCode);
+            return DBManager.GetDataSet("SELECT * FROM Schemes WHERE nSchemeCode = @p2;" + strClient + strFolio + strFolio + "SELECT * FROM Holdings WHERE sUserId = @p0 AND nSchemeCode = @p2;SELECT * FROM Orders WHERE sUserId = @p0 AND nSchemeCode = @p2;SELECT sMandateFolioNo FROM AMCs NATURAL JOIN Schemes WHERE nSchemeCode = @p2", strUserId, strGroupId, nSchemeCode);
         }
 
         public static TransactionDetails GetTransactionDetails(string strTransactionSeqNo, string strUserId)

@@ -2,9 +2,9 @@ CREATE TABLE Users (sUserId text PRIMARY KEY, sGroupId text, sPassword text, sUs
 CREATE TABLE Messages (sMsgCode text PRIMARY KEY, sMsgValue text);
 CREATE TABLE ExchangeMaster (nExchangeCode int PRIMARY KEY, sExchangeName text, bClientAllowed boolean);
 CREATE TABLE AMCs (sAMCCode text PRIMARY KEY, sAMCName text, sMandateFolioNo text);
-CREATE TABLE Schemes (nSchemeCode int PRIMARY KEY, sAMCCode text REFERENCES AMCs, sSchemeName text, sPlanName text, sOptionName text, sNAV text, dtNAVDate text, sRTACode text);
-CREATE TABLE Folios (sUserId text REFERENCES Users, sAMCCode text REFERENCES AMCs, sFolioNo text, sAccountNo text, sBankId text, sAllocationMode text, sHoldingMode text, PRIMARY KEY (sUserId, sAMCCode));
-CREATE TABLE Holdings (sUserId text REFERENCES Users, nSchemeCode int REFERENCES Schemes, sFolioNo text, nUnits numeric);
+CREATE TABLE Schemes (nSchemeCode int PRIMARY KEY, sAMCCode text, sSchemeName text, sPlanName text, sOptionName text, sNAV text, dtNAVDate text, sRTACode text);
+CREATE TABLE Folios (sUserId text, sAMCCode text, sFolioNo text, sAccountNo text, sBankId text, sAllocationMode text, sHoldingMode text, PRIMARY KEY (sUserId, sAMCCode));
+CREATE TABLE Holdings (sUserId text, nSchemeCode int, sFolioNo text, nUnits numeric);
 CREATE TABLE Orders (nOrderNo serial PRIMARY KEY, sUserId text, sGroupId text, sAdminWAUserId text, nSchemeCode int, sTransactionType text, nAmount numeric, nUnits numeric, nExchangeCode int, nPrice numeric,
     sAllocationMode text, sFolioNo text, sClientIPAddress text, sServerIPAddress text, sStatus text, sLoginThruOdin text, dtOrderDate timestamp DEFAULT now());
 

@@ -19,7 +19,7 @@ public partial class MF_PlaceOrder : System.Web.UI.Page
         nSchemeCode = Convert.ToInt32(Request.QueryString["SC"]);
         Master.TransactionType = Request.QueryString["Type"];
         Master.PageTitle = "Place Order - " + Master.TransactionType;
-        Master.btnClickedEvent += Master_btnClickedEvent;
+        Master.btnClickedEvent += (objSender, objArgs) => LoadClientDetails(Master.ClientId, Master.GroupId);
         lblAmount.Text = Master.TransactionType == "REDEEM" ? "Units" : "Amount";
         if (!IsPostBack)
         {
@@ -32,11 +32,6 @@ public partial class MF_PlaceOrder : System.Web.UI.Page
                 LoadClientDetails(SessionManager.GetLoggedinUser.UserId, SessionManager.GetLoggedinUser.GroupId);
             }
         }
-    }
-
-    protected void Master_btnClickedEvent(object sender, EventArgs e)
-    {
-        LoadClientDetails(Master.ClientId, Master.GroupId);
     }
 
     private bool LoadOrder(string strUserId)
