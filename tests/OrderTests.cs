@@ -60,6 +60,9 @@ public class OrderTests
         objBrowser.Post(strSubmit, strAmount, "1000");
         Assert.Equal("C3|G2||1|PURCHASE|5000|0|2|12.3456|P|F3001|127.0.0.1|127.0.0.1|P|0;C3|G2||1|REDEEM|0|20|1|12.3456|P|F3001|127.0.0.1|127.0.0.1|P|0;C3|G2||2|SIP|1000|0|1|25.5|P||127.0.0.1|127.0.0.1|P|0",
             Browser.Sql("SELECT string_agg(concat_ws('|', sUserId, sGroupId, sAdminWAUserId, nSchemeCode, sTransactionType, nAmount, nUnits, nExchangeCode, nPrice, sAllocationMode, sFolioNo, sClientIPAddress, sServerIPAddress, sStatus, sLoginThruOdin), ';' ORDER BY nOrderNo) FROM Orders WHERE sUserId = 'C3'"));
+        objBrowser.Get("/MF/PlaceOrder.aspx?Type=REDEEM&SC=1&SeqNo=" + Browser.Sql("UPDATE Orders SET sFolioNo = 'F3002' WHERE nUnits = 20 RETURNING nOrderNo"));
+        objBrowser.Post(strSubmit, strAmount, "10");
+        Assert.Equal("F3002", Browser.Sql("SELECT sFolioNo FROM Orders WHERE nUnits = 10"));
     }
 
     [Fact]

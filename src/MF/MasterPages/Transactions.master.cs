@@ -268,9 +268,10 @@ public partial class MF_MasterPages_Transactions : FT.BaseMaster
                     SetUserUnitHoldings(dsUserSchemeDetails.Tables[4], dsUserSchemeDetails.Tables[5], strTransactionMode, objTransactionDetails);
                 }
 
-                // This overwrites whatever SetOrderDetails wrote to the folio label, including the
-                // order's own folio in edit mode, with the folio from table 2.
-                this.lblFolioNo.Text = strFolioNo;
+                if (strTransactionMode != ((int)TransactionMode.EditOrder).ToString())
+                {
+                    this.lblFolioNo.Text = strFolioNo;
+                }
             }
         }
     }
