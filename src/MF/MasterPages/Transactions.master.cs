@@ -281,7 +281,7 @@ public partial class MF_MasterPages_Transactions : FT.BaseMaster
     /// </summary>
     public bool SetUserAMCTransactionDetails(string strUserId, string strGroupId, DataSet dsUserAMCTransactionDetails, string strTransactionMode, TransactionDetails objTransactionDetails)
     {
-        Boolean blrValid = true;
+        Boolean blnValid = true;
         if (dsUserAMCTransactionDetails != null)
         {
             if (dsUserAMCTransactionDetails.Tables.Count > 0)
@@ -315,7 +315,7 @@ public partial class MF_MasterPages_Transactions : FT.BaseMaster
             }
         }
 
-        return blrValid;
+        return blnValid;
     }
 
     public double GetRedeemUnits()
