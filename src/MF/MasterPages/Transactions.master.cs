@@ -357,7 +357,6 @@ public partial class MF_MasterPages_Transactions : FT.BaseMaster
     {
         string strUserId = string.Empty;
         string strGroupId = string.Empty;
-        string strPassword = string.Empty;
 
         //in case of Admin login- we need to get the client Id / Group Id
         //else login User/ Group Id can be used
