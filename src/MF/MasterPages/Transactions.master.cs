@@ -261,16 +261,12 @@ public partial class MF_MasterPages_Transactions : FT.BaseMaster
                 else
                 {
                     SetOrderDetails(strAllocationMode, strFolioNo);
+                    this.lblFolioNo.Text = strFolioNo;
                 }
 
                 if (dsUserSchemeDetails.Tables.Count > 5)
                 {
                     SetUserUnitHoldings(dsUserSchemeDetails.Tables[4], dsUserSchemeDetails.Tables[5], strTransactionMode, objTransactionDetails);
-                }
-
-                if (strTransactionMode != ((int)TransactionMode.EditOrder).ToString())
-                {
-                    this.lblFolioNo.Text = strFolioNo;
                 }
             }
         }
